@@ -879,6 +879,7 @@ namespace ClassLibrary1
             if (!wasbadwall)
             {
                 wasbadwall = true;
+                shkala.ShowDialog();
                 FormParams = shkala.pra;
             }
             int k, j, l;
