@@ -14,7 +14,6 @@ namespace ClassLibrary1
         {
             Text = "Curved walls";
             ClientSize = new System.Drawing.Size(260, 130);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
             Label lenLabel = new Label();
             lenLabel.Text = "Length, " + (UnitSys == 1 ? "m" : "ft");
             lenLabel.SetBounds(10, 12, 100, 20);

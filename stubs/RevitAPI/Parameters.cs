@@ -7,14 +7,13 @@ namespace Autodesk.Revit.Parameters
 
     public enum StorageType
     {
-        None,
         Double,
         ElementId
     }
 
     public class Definition
     {
-        public Definition(string name)
+        internal Definition(string name)
         {
             Name = name;
         }
