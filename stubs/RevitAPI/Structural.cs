@@ -1,4 +1,5 @@
 // Stand-in for Revit's API (namespaces Autodesk.Revit.Structural and .Enums): not Revit.
+using System;
 using Autodesk.Revit.Geometry;
 
 namespace Autodesk.Revit.Structural
@@ -22,8 +23,21 @@ namespace Autodesk.Revit.Structural
 
     public class AnalyticalModelFrame : AnalyticalModel
     {
+        private AnalyticalModelProfile profile;
+
         public Curve Curve { get; set; }
-        public AnalyticalModelProfile Profile { get; set; }
+
+        // Revit throws where a frame's profile can't be read; here that is a frame without one.
+        public AnalyticalModelProfile Profile
+        {
+            get
+            {
+                if (profile == null)
+                    throw new InvalidOperationException("The profile can't be read.");
+                return profile;
+            }
+            set { profile = value; }
+        }
     }
 
     public class AnalyticalModelProfile

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Autodesk.Revit;
 using Autodesk.Revit.Elements;
 using Autodesk.Revit.Geometry;
+using Autodesk.Revit.Structural;
 using Autodesk.Revit.Structural.Enums;
 using ClassLibrary1;
 using Example;
@@ -172,23 +173,36 @@ namespace ClassLibrary1.Tests
             Lines(tee, -0.375, 1.75, -1, 1.75, -1, 2);
             doc.Add(Column("Tee", tee, steel));
             doc.Add(Column("L", Program.Polygon(new XYZ(0, 0, 0), new XYZ(0, 3, 0), new XYZ(0.5, 3, 0), new XYZ(0.5, 0.5, 0), new XYZ(2, 0.5, 0), new XYZ(2, 0, 0)), steel));
+            FamilyInstance unreadable = Column("Unreadable", new CurveArray(), steel);
+            ((AnalyticalModelFrame)unreadable.AnalyticalModel).Profile = null;
+            doc.Add(unreadable);
             Export(doc);
             List<List<string>> blocks = Blocks();
+            Assert.Equal(new[] { "#0", Point(0, 0, 0) + " " + Point(0, 0, 10), "0", "0.00000", "0 0", Steel, "Unreadable" }, blocks[3]);
             Assert.Equal(new[] { "2", "0.000000000", "0.076200000 0.914400000 0.609600000 0.076200000 0.609600000 0.076200000" }, blocks[0].Skip(2).Take(3));
             Assert.Equal(new[] { "1", "0.000000000", "0.076200000 0.609600000 0.609600000 0.076200000" }, blocks[1].Skip(2).Take(3));
             Assert.Equal(new[] { "0", "0.000000000", "0.914400000 0.609600000" }, blocks[2].Skip(2).Take(3));
         }
 
         [Fact]
-        public void NonStructuralInstanceIsSkippedAndLayerWithoutMaterialGivesMinusOnes()
+        public void NonStructuralInstanceIsSkippedAndMissingMaterialValuesGiveMinusOnes()
         {
             Document doc = new Document();
             doc.Add(Program.Wall("Bare wall", Program.Polygon(new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 0, 10), new XYZ(0, 0, 10)), null));
             doc.Add(Program.Frame("Furniture", StructuralType.NonStructural, new LocationPoint(), new Line(new XYZ(), new XYZ(0, 0, 1)), new CurveArray(), Program.Material(doc, "Wood", 100)));
+            Material concrete = Program.Material(doc, "Concrete", 1000), noShear = new Material();
+            for (int i = 0; i < concrete.Parameters.Size; i++)
+            {
+                if (i != 1)
+                    noShear.Parameters.Append(concrete.Parameters[i]);
+            }
+            doc.Add(noShear);
+            doc.Add(Program.Wall("Wall without shear", Program.Polygon(new XYZ(0, 0, 0), new XYZ(10, 0, 0), new XYZ(10, 0, 10), new XYZ(0, 0, 10)), noShear));
             Export(doc);
             List<List<string>> blocks = Blocks();
-            Assert.Single(blocks);
+            Assert.Equal(2, blocks.Count);
             Assert.Equal(new[] { "Bare wall", "0.243840000", "-1 -1 -1 -1 -1 -1 -1" }, blocks[0].Skip(7));
+            Assert.Equal(Concrete.Replace("1312.335958005", "-1"), blocks[1].Last());
         }
 
         [Fact]

@@ -91,7 +91,13 @@ namespace ClassLibrary1
         
         public void ParametrToStr(Document doc, Autodesk.Revit.Parameter par, double koef)
         {
-            if (doc.Equals(null) || par.Equals(null)) return;
+            if (doc == null || par == null)
+            {
+                StreamWriter ooppi = File.AppendText(put);
+                ooppi.Write("-1 ");
+                ooppi.Close();
+                return;
+            }
             StreamWriter sw = File.AppendText(put);
             StorageType st;
             double a;
@@ -524,7 +530,7 @@ namespace ClassLibrary1
             {
                 profile = AM.Profile;
                 }
-            catch { return; }
+            catch { throw; }
             
             Profile cccc = profile.SweptProfile;
 
