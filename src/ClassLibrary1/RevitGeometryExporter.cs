@@ -77,7 +77,7 @@ namespace ClassLibrary1
         public double PovorAngle(XYZ p1, XYZ p2, XYZ p3)
         {
             double ss = TriangArea(p1, p2, p3) / 2;
-            double ans,a, b, c,ar,r;
+            double ans,a, b,ar,r;
             a = DlinaOtr(p1, p2);
             b = DlinaOtr(p2, p3);
             if (a * b == 0) return 0;
@@ -127,7 +127,7 @@ namespace ClassLibrary1
         public string PointToStr(XYZ point, int to)
         {
             string str;
-            str = ((double)point.X * FeetToMetr).ToString("n", NumberFormat) + " " + ((double)point.Y * FeetToMetr).ToString("n", NumberFormat) + " " + ((double)point.Z * FeetToMetr).ToString("n", NumberFormat);
+            str = (point.X * FeetToMetr).ToString("n", NumberFormat) + " " + (point.Y * FeetToMetr).ToString("n", NumberFormat) + " " + (point.Z * FeetToMetr).ToString("n", NumberFormat);
             return str;
         }
 
@@ -285,7 +285,7 @@ namespace ClassLibrary1
                     ind = i;
                     XYZ ty = (XYZ)toch[ind];
                     qw.Append(ty);
-                    bool B = true; ;
+                    bool B = true;
                     while (B)
                     {
                         for (j = 0; j < teor.Count; j++)
@@ -370,15 +370,13 @@ namespace ClassLibrary1
 
         public int LongKrain(CurveArray CA)
         {
-            int i,j,imax, xmax, jmax, xmin, ymax, ymin;
+            int i,imax, xmax, jmax, xmin, ymin;
             double Lmax, L;
             XYZ SerXmax = new XYZ();
             XYZ SerXmin = new XYZ();
-            XYZ SerYmax = new XYZ();
             XYZ Ser = new XYZ();
             XYZArray kraya = new XYZArray();
             XYZ p1 = new XYZ();
-            XYZ p2 = new XYZ();
             for (i = 0; i < CA.Size; i++)
             {
                 p1 = CA[i].get_EndPoint(0);
@@ -525,18 +523,9 @@ namespace ClassLibrary1
         {
             int i;
             double f,x,a,b,c,d,e;
-            AnalyticalModelProfile profile = null;
-            try
-            {
-                profile = AM.Profile;
-                }
-            catch { throw; }
-            
-            Profile cccc = profile.SweptProfile;
+            AnalyticalModelProfile profile = AM.Profile;
 
-            CurveArray curves = cccc.Curves;
-
-            CurveArray newcurves = new CurveArray();
+            CurveArray curves = profile.SweptProfile.Curves;
 
             if (curves.Size == 2)
             {
@@ -778,14 +767,11 @@ namespace ClassLibrary1
         }
         public void writeWallInformation(Element el)
         {
-            Autodesk.Revit.Symbol elType = el.ObjectType;
-            ParameterSet parset = elType.Parameters;
             Wall wall = el as Wall;
-            double wwww = wall.Width;
             double width;
             try
             {
-                width = wwww * FeetToMetr;
+                width = wall.Width * FeetToMetr;
                 StreamWriter rty = File.AppendText(put);
                 rty.WriteLine(width.ToString("n", NumberFormat));
                 rty.Close();
@@ -889,7 +875,7 @@ namespace ClassLibrary1
                 FormParams = shkala.pra;
             }
             int k, j, l;
-            XYZ p1 = new XYZ(), p2 = new XYZ();
+            XYZ p1 = new XYZ();
             ArrayList toch = new ArrayList();
             XYZArray points;
             XYZ pp;
@@ -1352,12 +1338,9 @@ namespace ClassLibrary1
             else
                 System.Windows.Forms.MessageBox.Show("Suxx in Floor");
             writeName(el);
-            Autodesk.Revit.Symbol elType = el.ObjectType;
-            ParameterSet parset = elType.Parameters;
-            Floor fl = el as Floor;
             double height = 0;
             Parameter par;
-            par = fl.get_Parameter(FloorThicknessParam);
+            par = floor.get_Parameter(FloorThicknessParam);
             if (par != null)
             {
                 height = par.AsDouble();
@@ -1366,7 +1349,7 @@ namespace ClassLibrary1
             sw = File.AppendText(put);
             sw.WriteLine(height.ToString("n", NumberFormat));
             sw.Close();
-            CompoundStructureLayerArray csla = fl.FloorType.CompoundStructure.Layers;
+            CompoundStructureLayerArray csla = floor.FloorType.CompoundStructure.Layers;
             CompoundStructureLayer uu = csla[0];
             try
             {
@@ -1465,7 +1448,6 @@ namespace ClassLibrary1
         public void FamilyInstance(Element el)
         {          
             Autodesk.Revit.Structural.Enums.StructuralType stype;
-            stype = StructuralType.NonStructural;
             stype = ((FamilyInstance)el).StructuralType;
             if ((stype != StructuralType.Column) && (stype != StructuralType.Beam) && (stype != StructuralType.Brace)) 
                 return;
