@@ -93,12 +93,12 @@ namespace ClassLibrary1
         {
             if (doc == null || par == null)
             {
-                StreamWriter ooppi = File.AppendText(put);
-                ooppi.Write("-1 ");
-                ooppi.Close();
+                StreamWriter sw = File.AppendText(put);
+                sw.Write("-1 ");
+                sw.Close();
                 return;
             }
-            StreamWriter sw = File.AppendText(put);
+            StreamWriter sw1 = File.AppendText(put);
             StorageType st;
             double a;
             st = par.StorageType;
@@ -111,8 +111,8 @@ namespace ClassLibrary1
                     str = a.ToString("n", NumberFormat);                    
                     break;
             }
-            sw.Write(str + " ");
-            sw.Close();
+            sw1.Write(str + " ");
+            sw1.Close();
         }
 
         public bool EquPoint(XYZ p1, XYZ p2)
@@ -658,9 +658,9 @@ namespace ClassLibrary1
                         uio = uio && (C1[i] == ygliFK[i]);
                     if (uio == true)
                     {
-                        StreamWriter dfg = File.AppendText(put);
-                        dfg.WriteLine(1.ToString());
-                        dfg.Close();
+                        StreamWriter sw = File.AppendText(put);
+                        sw.WriteLine(1.ToString());
+                        sw.Close();
                         writeAngle(loc, el);
                         k = indexes[3] + 1;
                         a = DlinaOtr(curvesPUT[k].get_EndPoint(0), curvesPUT[k].get_EndPoint(1));
@@ -672,14 +672,14 @@ namespace ClassLibrary1
                         ss2 = Seredina(curvesPUT[indexes[6] + 1].get_EndPoint(0), curvesPUT[indexes[6] + 1].get_EndPoint(1));
                         c = DlinaOtr(ss1, ss2);
                         d = DlinaOtr(curvesPUT[k].get_EndPoint(0), curvesPUT[k].get_EndPoint(1));
-                        dfg = File.AppendText(put);
+                        sw = File.AppendText(put);
                         a *= FeetToMetr;
                         b *= FeetToMetr;
                         c *= FeetToMetr;
                         d *= FeetToMetr;
-                        dfg.WriteLine(a.ToString("n", NumberFormat) + " " + b.ToString("n", NumberFormat) + " " + c.ToString("n", NumberFormat) + " " + d.ToString("n", NumberFormat));
-                        dfg.Flush();
-                        dfg.Close();
+                        sw.WriteLine(a.ToString("n", NumberFormat) + " " + b.ToString("n", NumberFormat) + " " + c.ToString("n", NumberFormat) + " " + d.ToString("n", NumberFormat));
+                        sw.Flush();
+                        sw.Close();
                     }
                     break;                                    
                 case 12:
@@ -688,9 +688,9 @@ namespace ClassLibrary1
                         uio = uio && (C2[i] == ygliFK[i]);
                     if (uio == true)
                     {
-                        StreamWriter dfg = File.AppendText(put);
-                        dfg.WriteLine(2.ToString());
-                        dfg.Close();
+                        StreamWriter sw = File.AppendText(put);
+                        sw.WriteLine(2.ToString());
+                        sw.Close();
                         writeAngle(loc, el);
                         k = indexes[2] + 1;
                         XYZ ss1 = Seredina(curvesPUT[k].get_EndPoint(0), curvesPUT[k].get_EndPoint(1));
@@ -708,16 +708,16 @@ namespace ClassLibrary1
                         a = DlinaOtr(curvesPUT[k].get_EndPoint(0), curvesPUT[k].get_EndPoint(1));
                         k = indexes[0] + 1;
                         b = DlinaOtr(curvesPUT[k].get_EndPoint(0), curvesPUT[k].get_EndPoint(1));
-                        dfg = File.AppendText(put);
+                        sw = File.AppendText(put);
                         c *= FeetToMetr;
                         d *= FeetToMetr;
                         e *= FeetToMetr;
                         f *= FeetToMetr;
                         a *= FeetToMetr;
                         b *= FeetToMetr;
-                        dfg.WriteLine(c.ToString("n", NumberFormat) + " " + d.ToString("n", NumberFormat) + " " + e.ToString("n", NumberFormat) + " " + f.ToString("n", NumberFormat) + " " + a.ToString("n", NumberFormat) + " " + b.ToString("n", NumberFormat));
-                        dfg.Flush();
-                        dfg.Close();
+                        sw.WriteLine(c.ToString("n", NumberFormat) + " " + d.ToString("n", NumberFormat) + " " + e.ToString("n", NumberFormat) + " " + f.ToString("n", NumberFormat) + " " + a.ToString("n", NumberFormat) + " " + b.ToString("n", NumberFormat));
+                        sw.Flush();
+                        sw.Close();
                     }
                     break;                
                 default:
@@ -736,11 +736,11 @@ namespace ClassLibrary1
                 d = maxPolKoor(curvesPUT, 1, -1);
                 a = a - c;
                 b = b - d;
-                StreamWriter dfg = File.AppendText(put);
+                sw = File.AppendText(put);
                 b *= FeetToMetr;
                 a *= FeetToMetr;
-                dfg.WriteLine(b.ToString("n", NumberFormat) + " " + a.ToString("n", NumberFormat));
-                dfg.Close();
+                sw.WriteLine(b.ToString("n", NumberFormat) + " " + a.ToString("n", NumberFormat));
+                sw.Close();
             }
         }
         public void writeLocation(Autodesk.Revit.Structural.AnalyticalModelLocation AM)
@@ -772,31 +772,31 @@ namespace ClassLibrary1
             try
             {
                 width = wall.Width * FeetToMetr;
-                StreamWriter rty = File.AppendText(put);
-                rty.WriteLine(width.ToString("n", NumberFormat));
-                rty.Close();
+                StreamWriter sw = File.AppendText(put);
+                sw.WriteLine(width.ToString("n", NumberFormat));
+                sw.Close();
             }
             catch
             {
-                StreamWriter rty = File.AppendText(put);
-                rty.WriteLine("0.00000");
-                rty.Close();
+                StreamWriter sw = File.AppendText(put);
+                sw.WriteLine("0.00000");
+                sw.Close();
             }
             CompoundStructureLayerArray csla = wall.WallType.CompoundStructure.Layers;
             int sz = csla.Size;
             if (sz == 0)
             {
-                StreamWriter ooppi = File.AppendText(put);
-                ooppi.WriteLine("-1 -1 -1 -1 -1 -1 -1");
-                ooppi.Close();
+                StreamWriter sw = File.AppendText(put);
+                sw.WriteLine("-1 -1 -1 -1 -1 -1 -1");
+                sw.Close();
                 return;
             }
             CompoundStructureLayer uu = csla[0];
             if (uu.Material == null)
             {
-                StreamWriter ooppi = File.AppendText(put);
-                ooppi.WriteLine("-1 -1 -1 -1 -1 -1 -1");
-                ooppi.Close();
+                StreamWriter sw = File.AppendText(put);
+                sw.WriteLine("-1 -1 -1 -1 -1 -1 -1");
+                sw.Close();
                 return;
             }
             Parameter par;
@@ -811,9 +811,9 @@ namespace ClassLibrary1
             }
             catch
             {
-                StreamWriter ooppi = File.AppendText(put);
-                ooppi.Write("-1 -1 -1 ");
-                ooppi.Close();
+                StreamWriter sw = File.AppendText(put);
+                sw.Write("-1 -1 -1 ");
+                sw.Close();
             }
             try
             {
@@ -822,9 +822,9 @@ namespace ClassLibrary1
             }
             catch
             {
-                StreamWriter ooppi = File.AppendText(put);
-                ooppi.Write("-1 ");
-                ooppi.Close();
+                StreamWriter sw = File.AppendText(put);
+                sw.Write("-1 ");
+                sw.Close();
             }
             try
             {
@@ -837,13 +837,13 @@ namespace ClassLibrary1
             }
             catch
             {
-                StreamWriter ooppi = File.AppendText(put);
-                ooppi.Write("-1 -1 -1 ");
-                ooppi.Close();
+                StreamWriter sw = File.AppendText(put);
+                sw.Write("-1 -1 -1 ");
+                sw.Close();
             }
-            StreamWriter ooo = File.AppendText(put);
-            ooo.WriteLine();
-            ooo.Close();
+            StreamWriter sw1 = File.AppendText(put);
+            sw1.WriteLine();
+            sw1.Close();
         }
 
         public int nextnum(int k, int s)
@@ -1142,15 +1142,15 @@ namespace ClassLibrary1
                     for (x = 0; x < what[y]; x += 2)
                     {
                         writeWallInd();
-                        StreamWriter ddd = File.AppendText(put);
+                        StreamWriter sw = File.AppendText(put);
 
-                        ddd.WriteLine("4");
-                        ddd.WriteLine(PointToStr((XYZ)toch[ppp[y, x].x], 5));
-                        ddd.WriteLine(PointToStr((XYZ)toch[ppp[y, x].y], 5));
-                        ddd.WriteLine(PointToStr((XYZ)toch[ppp[y, x + 1].y], 5));
-                        ddd.WriteLine(PointToStr((XYZ)toch[ppp[y, x + 1].x], 5));
-                        ddd.WriteLine(0.ToString());
-                        ddd.Close();
+                        sw.WriteLine("4");
+                        sw.WriteLine(PointToStr((XYZ)toch[ppp[y, x].x], 5));
+                        sw.WriteLine(PointToStr((XYZ)toch[ppp[y, x].y], 5));
+                        sw.WriteLine(PointToStr((XYZ)toch[ppp[y, x + 1].y], 5));
+                        sw.WriteLine(PointToStr((XYZ)toch[ppp[y, x + 1].x], 5));
+                        sw.WriteLine(0.ToString());
+                        sw.Close();
                         writeName(el);
                         writeWallInformation(el);
                     }
