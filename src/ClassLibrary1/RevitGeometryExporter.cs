@@ -280,11 +280,11 @@ namespace ClassLibrary1
             {
                 if (boo[i] == true)
                 {
-                    XYZArray qw = new XYZArray();
+                    XYZArray polygon = new XYZArray();
                     boo[i] = false;
                     ind = i;
-                    XYZ ty = (XYZ)toch[ind];
-                    qw.Append(ty);
+                    XYZ point = (XYZ)toch[ind];
+                    polygon.Append(point);
                     bool B = true;
                     while (B)
                     {
@@ -300,8 +300,8 @@ namespace ClassLibrary1
                                     B = false; break;
                                 }
                                 boo[ind] = false;
-                                ty = (XYZ)toch[ind];
-                                qw.Append(ty);
+                                point = (XYZ)toch[ind];
+                                polygon.Append(point);
                                 break;
                             }
                             if (((rebro)teor[j]).y == ind)
@@ -315,14 +315,14 @@ namespace ClassLibrary1
                                     break;
                                 }
                                 boo[ind] = false;
-                                ty = (XYZ)toch[ind];
-                                qw.Append(ty);
+                                point = (XYZ)toch[ind];
+                                polygon.Append(point);
                                 break;
                             }
                         }
 
                     }
-                    yes.Add(qw);
+                    yes.Add(polygon);
                 }
             }
 
@@ -370,7 +370,7 @@ namespace ClassLibrary1
 
         public int LongKrain(CurveArray CA)
         {
-            int i,imax, xmax, jmax, xmin, ymin;
+            int i,imax, xmax, ymax, xmin, ymin;
             double Lmax, L;
             XYZ SerXmax = new XYZ();
             XYZ SerXmin = new XYZ();
@@ -386,7 +386,7 @@ namespace ClassLibrary1
             ymin = imax;
             xmin = imax;
             xmax = imax;
-            jmax = imax;
+            ymax = imax;
             Ser = Seredina(kraya[0], kraya[1]);
             SerXmin.X = Ser.X;
             SerXmin.Y = Ser.Y;
@@ -415,7 +415,7 @@ namespace ClassLibrary1
                 if (Ser.Y > SerXmax.Y)
                 {
                     SerXmax.Y = Ser.Y;
-                    jmax = i;
+                    ymax = i;
                 }
             }
             int point = 0;
@@ -432,7 +432,7 @@ namespace ClassLibrary1
                 point = 2;
                 Lmax = L;
             }
-            L = DlinaOtr(kraya[jmax], kraya[jmax + 1]);
+            L = DlinaOtr(kraya[ymax], kraya[ymax + 1]);
             if (L > Lmax)
             {
                 point = 3;
@@ -447,7 +447,7 @@ namespace ClassLibrary1
                 case 2:
                     return ymin;
                 case 3:
-                    return jmax;
+                    return ymax;
                 default:
                     return -1;
             }
@@ -483,8 +483,8 @@ namespace ClassLibrary1
                 {
                     if (loc.GetType() == typeof(LocationPoint))
                     {
-                        LocationPoint ttt = (LocationPoint)loc;
-                        ans = ttt.Rotation;
+                        LocationPoint locationPoint = (LocationPoint)loc;
+                        ans = locationPoint.Rotation;
                         StreamWriter sw = File.AppendText(put);
                         sw.WriteLine(ans.ToString("n", NumberFormat));
                         sw.Close();
@@ -649,14 +649,14 @@ namespace ClassLibrary1
             C2[10] = 90;
             C2[11] = 90;
 
-            bool uio = false;
+            bool matched = false;
             switch (k)
             {
                 case 8:
-                    uio = true;
+                    matched = true;
                     for (i = 0; i < 8; i++)
-                        uio = uio && (C1[i] == ygliFK[i]);
-                    if (uio == true)
+                        matched = matched && (C1[i] == ygliFK[i]);
+                    if (matched == true)
                     {
                         StreamWriter sw = File.AppendText(put);
                         sw.WriteLine(1.ToString());
@@ -683,10 +683,10 @@ namespace ClassLibrary1
                     }
                     break;                                    
                 case 12:
-                    uio = true;
+                    matched = true;
                     for (i = 0; i < 12; i++)
-                        uio = uio && (C2[i] == ygliFK[i]);
-                    if (uio == true)
+                        matched = matched && (C2[i] == ygliFK[i]);
+                    if (matched == true)
                     {
                         StreamWriter sw = File.AppendText(put);
                         sw.WriteLine(2.ToString());
@@ -724,7 +724,7 @@ namespace ClassLibrary1
                     break;
             }
 
-            if (!uio)
+            if (!matched)
             {
                 StreamWriter sw = File.AppendText(put);
                 sw.WriteLine(0.ToString());
@@ -941,34 +941,34 @@ namespace ClassLibrary1
                 double graniX = ((XYZ)toch2[k]).X;
                 double graniY = ((XYZ)toch2[k]).Y;
                 double[,] neb = new double[100, 2];
-                int sss = 0;
+                int nebCount = 0;
                 for (j = 0; j < teor.Count; j++)
                 {
                     if ((Math.Abs(((XYZ)toch[((rebro)teor[j]).x]).X - graniX) < 0.00001) && (Math.Abs(((XYZ)toch[((rebro)teor[j]).x]).Y - graniY) < 0.00001))
                     {
-                        neb[sss, 0] = ((XYZ)toch[((rebro)teor[j]).y]).X;
-                        neb[sss, 1] = ((XYZ)toch[((rebro)teor[j]).y]).Y;
-                        sss++;
+                        neb[nebCount, 0] = ((XYZ)toch[((rebro)teor[j]).y]).X;
+                        neb[nebCount, 1] = ((XYZ)toch[((rebro)teor[j]).y]).Y;
+                        nebCount++;
                         continue;
                     }
                     if ((Math.Abs(((XYZ)toch[((rebro)teor[j]).y]).X - graniX) < 0.00001) && (Math.Abs(((XYZ)toch[((rebro)teor[j]).y]).Y - graniY) < 0.00001))
                     {
-                        neb[sss, 0] = ((XYZ)toch[((rebro)teor[j]).x]).X;
-                        neb[sss, 1] = ((XYZ)toch[((rebro)teor[j]).x]).Y;
-                        sss++;
+                        neb[nebCount, 0] = ((XYZ)toch[((rebro)teor[j]).x]).X;
+                        neb[nebCount, 1] = ((XYZ)toch[((rebro)teor[j]).x]).Y;
+                        nebCount++;
                         continue;
                     }
                 }
                 sir = 0;
-                for (j = 0; j < sss - 1; j++)
+                for (j = 0; j < nebCount - 1; j++)
                 {
-                    for (sir = j + 1; sir < sss; sir++)
+                    for (sir = j + 1; sir < nebCount; sir++)
                         if (((neb[j, 0] - graniX) * (neb[sir, 0] - graniX) + (neb[j, 1] - graniY) * (neb[sir, 1] - graniY) < 0) && (Math.Abs((neb[j, 0] - graniX) * (neb[sir, 0] - graniX) + (neb[j, 1] - graniY) * (neb[sir, 1] - graniY)) > 0.00001))
                         {
                             break;
                         }
                 }
-                if ((j == sss - 1) && (sir == sss))
+                if ((j == nebCount - 1) && (sir == nebCount))
                 {
                     qParams[stop] = k;
                     stop++;
@@ -1014,9 +1014,9 @@ namespace ClassLibrary1
                 {
                     if (TriangArea(qq, (XYZ)toch2[y], (XYZ)toch2[x]) > 0.0001)
                     {
-                        XYZ zxc= (XYZ)toch2[y];
+                        XYZ temp= (XYZ)toch2[y];
                         toch2[y] = toch2[x];
-                        toch2[x] = zxc;
+                        toch2[x] = temp;
                     }
                 }
             }
@@ -1055,14 +1055,14 @@ namespace ClassLibrary1
                             toch.Add(p1);
                             nnums[toch.Count - 1] = y + 1;
 
-                            rebro qwe;
-                            qwe.x = xx;
-                            qwe.y = toch.Count - 1;
-                            teor[x] = qwe;
-                            rebro qwe2;
-                            qwe2.x = toch.Count - 1;
-                            qwe2.y = yy;
-                            teor.Add(qwe2);
+                            rebro part1;
+                            part1.x = xx;
+                            part1.y = toch.Count - 1;
+                            teor[x] = part1;
+                            rebro part2;
+                            part2.x = toch.Count - 1;
+                            part2.y = yy;
+                            teor.Add(part2);
                         }
                     }
                     else
@@ -1086,20 +1086,20 @@ namespace ClassLibrary1
                                 toch.Add(p1);
                                 nnums[toch.Count - 1] = y + 1;
 
-                                rebro qwe;
-                                qwe.x = ((rebro)teor[x]).y;
-                                qwe.y = toch.Count - 1;
-                                teor[x] = qwe;
-                                rebro qwe2;
-                                qwe2.x = toch.Count - 1;
-                                qwe2.y = yy;
-                                teor.Add(qwe2);
+                                rebro part1;
+                                part1.x = ((rebro)teor[x]).y;
+                                part1.y = toch.Count - 1;
+                                teor[x] = part1;
+                                rebro part2;
+                                part2.x = toch.Count - 1;
+                                part2.y = yy;
+                                teor.Add(part2);
                            }
                     }
 
                 }
             }
-            rebro[,] ppp = new rebro[3000, 50];
+            rebro[,] stripEdges = new rebro[3000, 50];
             int[] what = new int[3000];
             for (y = 0; y < toch2.Count - 1; y++)
             {
@@ -1110,7 +1110,7 @@ namespace ClassLibrary1
                     int yy = ((rebro)teor[x]).y;
                     if ((nnums[xx] == y) && (nnums[yy] == y + 1))
                     {
-                        ppp[y,what[y]] = ((rebro)teor[x]);
+                        stripEdges[y,what[y]] = ((rebro)teor[x]);
                         what[y]++;
                         continue;
                     }
@@ -1119,7 +1119,7 @@ namespace ClassLibrary1
                         rebro r;
                         r.x = yy;
                         r.y = xx;
-                        ppp[y,what[y]] = r;
+                        stripEdges[y,what[y]] = r;
                         what[y]++;
                         continue;
                     }
@@ -1127,11 +1127,11 @@ namespace ClassLibrary1
                 int s,e;
                 for (s = 0; s < what[y]-1;s++)
                     for( e = s+1; e < what[y]; e++)
-                        if (Seredina((XYZ)toch[ppp[y,s].x ], (XYZ)toch[ppp[y,s].y ]).Z < Seredina((XYZ)toch[ppp[y,e].x], (XYZ)toch[ppp[y,e].y]).Z)
+                        if (Seredina((XYZ)toch[stripEdges[y,s].x ], (XYZ)toch[stripEdges[y,s].y ]).Z < Seredina((XYZ)toch[stripEdges[y,e].x], (XYZ)toch[stripEdges[y,e].y]).Z)
                         {
-                            rebro zzz = ppp[y, s];
-                            ppp[y, s] = ppp[y, e];
-                            ppp[y, e] = zzz;
+                            rebro temp = stripEdges[y, s];
+                            stripEdges[y, s] = stripEdges[y, e];
+                            stripEdges[y, e] = temp;
                         }
             }
             
@@ -1145,10 +1145,10 @@ namespace ClassLibrary1
                         StreamWriter sw = File.AppendText(put);
 
                         sw.WriteLine("4");
-                        sw.WriteLine(PointToStr((XYZ)toch[ppp[y, x].x], 5));
-                        sw.WriteLine(PointToStr((XYZ)toch[ppp[y, x].y], 5));
-                        sw.WriteLine(PointToStr((XYZ)toch[ppp[y, x + 1].y], 5));
-                        sw.WriteLine(PointToStr((XYZ)toch[ppp[y, x + 1].x], 5));
+                        sw.WriteLine(PointToStr((XYZ)toch[stripEdges[y, x].x], 5));
+                        sw.WriteLine(PointToStr((XYZ)toch[stripEdges[y, x].y], 5));
+                        sw.WriteLine(PointToStr((XYZ)toch[stripEdges[y, x + 1].y], 5));
+                        sw.WriteLine(PointToStr((XYZ)toch[stripEdges[y, x + 1].x], 5));
                         sw.WriteLine(0.ToString());
                         sw.Close();
                         writeName(el);
@@ -1227,11 +1227,11 @@ namespace ClassLibrary1
             {
                 if (boo[i] == true)
                 {
-                    XYZArray qw = new XYZArray();
+                    XYZArray polygon = new XYZArray();
                     boo[i] = false;
                     ind = i;
-                    XYZ ty = (XYZ)toch[ind];
-                    qw.Append(ty);
+                    XYZ point = (XYZ)toch[ind];
+                    polygon.Append(point);
                     bool B = true ;                    
                     while (B)
                     {
@@ -1246,8 +1246,8 @@ namespace ClassLibrary1
                                 if (boo[ind] == false) 
                                     {B=false;break;}
                                 boo[ind] = false;
-                                ty = (XYZ)toch[ind];
-                                qw.Append(ty);                                
+                                point = (XYZ)toch[ind];
+                                polygon.Append(point);                                
                                 break;
                             }
                             if (((rebro)teor[j]).y == ind)
@@ -1258,14 +1258,14 @@ namespace ClassLibrary1
                                 if (boo[ind] == false)
                                     { B=false;break;}
                                 boo[ind] = false;
-                                ty = (XYZ)toch[ind];
-                                qw.Append(ty);
+                                point = (XYZ)toch[ind];
+                                polygon.Append(point);
                                 break;
                             }
                         }
 
                     }
-                    yes.Add(qw);
+                    yes.Add(polygon);
                 }
             }
             if (yes.Count == 1)
@@ -1483,8 +1483,8 @@ namespace ClassLibrary1
                 String params_name = paramet.Definition.Name;
                 if ((params_name == "Column Material") || (params_name == "Beam Material"))
                 {
-                    ElementId eklm = paramet.AsElementId();
-                    mat = cmdData.Application.ActiveDocument.get_Element(ref eklm) as Autodesk.Revit.Elements.Material;
+                    ElementId materialId = paramet.AsElementId();
+                    mat = cmdData.Application.ActiveDocument.get_Element(ref materialId) as Autodesk.Revit.Elements.Material;
                     break;
                 }
             }
