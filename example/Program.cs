@@ -103,7 +103,7 @@ namespace Example
             wall.Width = 0.8;
             WallType type = new WallType();
             type.CompoundStructure = Structure(material);
-            wall.ObjectType = type;
+            wall.WallType = type;
             AnalyticalModelWall model = new AnalyticalModelWall();
             model.Curves = outline;
             wall.AnalyticalModel = model;
@@ -116,7 +116,7 @@ namespace Example
             floor.Name = name;
             FloorType type = new FloorType();
             type.CompoundStructure = Structure(material);
-            floor.ObjectType = type;
+            floor.FloorType = type;
             floor.Parameters.Append(new Parameter((BuiltInParameter)(-1001900), thickness));
             AnalyticalModelFloor model = new AnalyticalModelFloor();
             model.Curves = outline;

@@ -1,5 +1,4 @@
 // Stand-in for Revit's API (namespace Autodesk.Revit.Elements): not Revit.
-// A wall's or floor's type is its ObjectType.
 using Autodesk.Revit.Structural;
 using Autodesk.Revit.Structural.Enums;
 
@@ -9,19 +8,13 @@ namespace Autodesk.Revit.Elements
     {
         public AnalyticalModel AnalyticalModel { get; set; }
         public double Width { get; set; }
-        public WallType WallType
-        {
-            get { return (WallType)ObjectType; }
-        }
+        public WallType WallType { get; set; }
     }
 
     public class Floor : Element
     {
         public AnalyticalModel AnalyticalModel { get; set; }
-        public FloorType FloorType
-        {
-            get { return (FloorType)ObjectType; }
-        }
+        public FloorType FloorType { get; set; }
     }
 
     public class CeilingAndFloor : Element
@@ -42,12 +35,12 @@ namespace Autodesk.Revit.Elements
     {
     }
 
-    public class WallType : Symbol
+    public class WallType
     {
         public CompoundStructure CompoundStructure { get; set; }
     }
 
-    public class FloorType : Symbol
+    public class FloorType
     {
         public CompoundStructure CompoundStructure { get; set; }
     }

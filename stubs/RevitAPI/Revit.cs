@@ -114,7 +114,6 @@ namespace Autodesk.Revit
         public string Name { get; set; }
         public Document Document { get; internal set; }
         public ElementId Id { get; internal set; }
-        public Symbol ObjectType { get; set; }
         public Location Location { get; set; }
         public ParameterSet Parameters { get; } = new ParameterSet();
 
@@ -127,10 +126,6 @@ namespace Autodesk.Revit
             }
             return null;
         }
-    }
-
-    public class Symbol : Element
-    {
     }
 
     public class Parameter
